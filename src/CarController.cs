@@ -48,6 +48,7 @@ public class CarController : BaseController {
 			ChangeCarRotation();
 			CheckGUIButtons(true);
 		}
+		ChangeHorizontalWheelsRotation();
 	}
 	
 	void ChangeCarRotation() {
