@@ -261,16 +261,16 @@ public static class Program {
 			return s;
 		BaseController v = gp.player.GetComponent<BaseController>();
 		Rigidbody rb = v.rigidbody;
-		s += $"state {gp.gameState}  {v.gameObject.name} at {v.transform.position} rotation {v.transform.eulerAngles} speed {v.speed} pitch {v.audio.pitch:F2} sound {On(v.audio.isPlaying)}\n";
+		s += $"state {gp.gameState}  {v.gameObject.name} at {v.transform.position} rotation {v.transform.eulerAngles} speed {v.speed} pitch {v.audio.pitch:F2} sound {On(v.audio.isPlaying)} shown {On(v.GetComponent<Renderer>().enabled)}\n";
 		if(rb != null)
 			s += $"body constraints {rb.constraints} velocity {rb.velocity} spin {rb.angularVelocity}\n";
 		if(v is PlayerController tank)
-			s += $"health {tank.health} cannon {tank.cannon.forward} life bar {gp.lifeBar.offsetMax.x} energy bar {On(gp.energyBar.IsPlaying("EnergyBar"))} {gp.energyBar["EnergyBar"].time:F2}\n";
+			s += $"health {tank.health} cannon {tank.cannon.forward} life bar {gp.lifeBar.offsetMax.x:F1} energy bar {On(gp.energyBar.IsPlaying("EnergyBar"))} {gp.energyBar["EnergyBar"].time:F2} shot effect {On(tank.shootFX.isPlaying)} bullets {Engine.objects.Count(g => g.name == "Bullet")}\n";
 		if(v is CarController car)
 			s += $"front wheels {car.frontWheels[0].eulerAngles.y:F1} {car.frontWheels[1].eulerAngles.y:F1}\n";
 		if(v is BikeController bike)
 			s += $"collider width {bike.GetComponent<BoxCollider>().size.x} driver {On(bike.driver.activeSelf)} ragdolls {Engine.objects.Count(g => g.name == "DriverRagdoll")}\n";
-		s += $"camera shake {On(Camera.main.animation.IsPlaying("CameraShake"))}  score {gp.scoreLabel.text}  fps \"{Engine.objects.First(g => g.name == "FPS").GetComponent<Text>().text}\"\n";
+		s += $"camera {Camera.main.animation.lastPlayed ?? "still"}  score {gp.scoreLabel.text}  fps \"{Engine.objects.First(g => g.name == "FPS").GetComponent<Text>().text}\"\n";
 		s += $"in-game panel {Panel(gp.ingamePanel)}\ngame-over panel {Panel(gp.gameoverPanel)}\npause panel {Panel(gp.pausePanel)}\n";
 		s += $"results \"{gp.scoreResult.text}\" \"{gp.timeResult.text}\"  best kills {PlayerPrefs.GetInt("kills", 0)} time {PlayerPrefs.GetInt("time", 0)}\n";
 		s += $"zombies {Engine.objects.Count(g => g.tag == "Zombie")} obstacles {Engine.objects.Count(g => g.tag == "Car" || g.tag == "Obstacle")} blocks at {string.Join(" ", Engine.objects.Where(g => g.GetComponent<GroundBlock>() != null).Select(g => g.transform.position.z))}\n";

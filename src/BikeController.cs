@@ -34,10 +34,10 @@ public class BikeController : BaseController {
 			else if(0.1f < accelerationAbsValue && accelerationAbsValue < 0.2f) {
 				speed = new Vector3(xSpeed / 4 * Mathf.Sign(Input.acceleration.x), 0, speed.z);
 			}
-			else if(accelerationAbsValue < 0.8f) {
+			else if(0.2f <= accelerationAbsValue && accelerationAbsValue < 0.8f) {
 				speed = new Vector3(xSpeed / 2 * Mathf.Sign(Input.acceleration.x), 0, speed.z);
 			}
-			else if(accelerationAbsValue < 1.0f) {
+			else if(0.8f <= accelerationAbsValue && accelerationAbsValue < 1.0f) {
 				speed = new Vector3(xSpeed * Mathf.Sign(Input.acceleration.x), 0, speed.z);
 			}
 			// Roll is opposite to the tilt sign: tilt 0.5 with maxAngle 20 leans toward -20

@@ -122,8 +122,8 @@ public class GamePlay : MonoBehaviour {
 				player.audio.Pause();
 			if(gameSettings.musicEnabled)
 				FindObjectOfType<MusicManager>().audio.Pause();
-			// timeScale 0 freezes physics and WaitForSeconds; ExitGame sets it back to 1 before
-			// loading another scene.
+			// timeScale 0 freezes physics and WaitForSeconds; RestartGame and ExitGame set it back
+			// to 1 before loading a scene.
 			Time.timeScale = 0;
 		}
 		else {
@@ -263,6 +263,7 @@ public class GamePlay : MonoBehaviour {
 	}
 	
 	public void RestartGame() {
+		Time.timeScale = 1;
 		Application.LoadLevel(Application.loadedLevel);
 	}
 	
