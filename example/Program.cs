@@ -43,15 +43,14 @@ public static class Program {
 		return g;
 	}
 
-	static Rigidbody Rb(GameObject g, float mass, bool kinematic = false) {
+	static Rigidbody Rb(GameObject g, float mass) {
 		Rigidbody r = g.AddComponent<Rigidbody>();
 		r.mass = mass;
-		r.isKinematic = kinematic;
 		r.constraints = RigidbodyConstraints.FreezeAll;
 		return r;
 	}
 
-	static AudioClip Clip(string name) { return new AudioClip { name = name }; }
+	static AudioClip Clip(string name) => new AudioClip { name = name };
 
 	static AudioSource Audio(GameObject g, string clip) {
 		AudioSource a = g.AddComponent<AudioSource>();
@@ -65,7 +64,7 @@ public static class Program {
 		return a;
 	}
 
-	static Text Label(string name, Transform parent) { return New(name, parent).AddComponent<Text>(); }
+	static Text Label(string name, Transform parent) => New(name, parent).AddComponent<Text>();
 
 	static CanvasGroup Panel(string name, Transform parent, float alpha, string anim) {
 		GameObject g = New(name, parent);
@@ -77,7 +76,7 @@ public static class Program {
 		return c;
 	}
 
-	static GameObject Prefab(GameObject g) { return Engine.Prefab(g); }
+	static GameObject Prefab(GameObject g) => Engine.Prefab(g);
 
 	public static void BuildGameScene() {
 		GameObject cam = New("Main Camera", null, "MainCamera");
@@ -112,7 +111,7 @@ public static class Program {
 		Rb(bullet, 1).constraints = RigidbodyConstraints.None;
 
 		GameObject tank = Body("Tank", null, "Player", 2, 1, 3);
-		Rb(tank, 1000, true);
+		Rb(tank, 1000).isKinematic = true;
 		Audio(tank, "tank explosion");
 		GameObject cannon = Body("Cannon", tank.transform);
 		GameObject muzzle = New("BulletStart", cannon.transform);
@@ -129,15 +128,12 @@ public static class Program {
 		Audio(car, "car engine");
 		CarController cc = car.AddComponent<CarController>();
 		cc.frontWheels = new[] { Body("WheelL", car.transform).transform, Body("WheelR", car.transform).transform };
-		cc.frontWheels[0].localPosition = new Vector3(-0.8f, 0, 1.2f);
-		cc.frontWheels[1].localPosition = new Vector3(0.8f, 0, 1.2f);
 
 		GameObject bike = Body("Bike", null, "Player", 0.6f, 1, 2);
 		Rb(bike, 150);
 		Audio(bike, "bike engine");
 		BikeController bc = bike.AddComponent<BikeController>();
 		bc.driver = Body("Driver", bike.transform);
-		bc.driver.transform.localPosition = new Vector3(0, 1, 0);
 		GameObject ragdoll = Body("DriverRagdoll");
 		Rb(ragdoll, 70).constraints = RigidbodyConstraints.None;
 		bc.driverRagDollPrefab = Prefab(ragdoll);
@@ -187,7 +183,7 @@ public static class Program {
 		gp.pausePanel = pause;
 	}
 
-	static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+	static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
 
 	static void AddTouch(int finger, float x, float y) {
 		Input.touches = Input.touches.Append(new Touch { phase = TouchPhase.Began, fingerId = finger, position = new Vector2(x, y) }).ToArray();
@@ -198,7 +194,7 @@ public static class Program {
 	static void Pointer(string verb, string name) {
 		int id = Array.IndexOf(buttons, name) + 1;
 		IPointerDownHandler b = GameObject.Find(name).GetComponent<ControlButton>();
-		PointerEventData e = new PointerEventData { pointerId = id };
+		PointerEventData e = new PointerEventData();
 		if(verb == "press") {
 			EventSystem.current.pointersOnUI.Add(id);
 			AddTouch(id, 0, 0);
@@ -252,7 +248,7 @@ public static class Program {
 		return $"alpha {c.alpha} raycasts {c.blocksRaycasts} active {c.gameObject.activeSelf} played {c.animation?.lastPlayed ?? "-"}";
 	}
 
-	static string On(bool b) { return b ? "on" : "off"; }
+	static string On(bool b) => b ? "on" : "off";
 
 	public static string State() {
 		string s = $"level {Application.loadedLevel}  time scale {Time.timeScale}  time {Time.time:F2}\n";
@@ -263,7 +259,7 @@ public static class Program {
 		Rigidbody rb = v.rigidbody;
 		s += $"state {gp.gameState}  {v.gameObject.name} at {v.transform.position} rotation {v.transform.eulerAngles} speed {v.speed} pitch {v.audio.pitch:F2} sound {On(v.audio.isPlaying)} shown {On(v.GetComponent<Renderer>().enabled)}\n";
 		if(rb != null)
-			s += $"body constraints {rb.constraints} velocity {rb.velocity} spin {rb.angularVelocity}\n";
+			s += $"body constraints {rb.constraints} spin {rb.angularVelocity}\n";
 		if(v is PlayerController tank)
 			s += $"health {tank.health} cannon {tank.cannon.forward} life bar {gp.lifeBar.offsetMax.x:F1} energy bar {On(gp.energyBar.IsPlaying("EnergyBar"))} {gp.energyBar["EnergyBar"].time:F2} shot effect {On(tank.shootFX.isPlaying)} bullets {Engine.objects.Count(g => g.name == "Bullet")}\n";
 		if(v is CarController car)

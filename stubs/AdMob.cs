@@ -4,8 +4,8 @@
 public class SA_Singleton<T> where T : class, new() {
 	static T one;
 	// One instance, kept across levels.
-	public static T Instance { get { return one ?? (one = new T()); } }
-	public static T instance { get { return Instance; } }
+	public static T Instance => one ?? (one = new T());
+	public static T instance => Instance;
 }
 
 public class AndroidAdMobController : SA_Singleton<AndroidAdMobController> {
@@ -20,7 +20,7 @@ public class AndroidAdMobController : SA_Singleton<AndroidAdMobController> {
 		IsInited = true;
 		interstitialUnitId = interstitialId;
 	}
-	public void SetInterstisialsUnitID(string id) { interstitialUnitId = id; }
+	public void SetInterstisialsUnitID(string id) => interstitialUnitId = id;
 	public void LoadInterstitialAd() {
 		if(!IsInited)
 			return;

@@ -1,6 +1,5 @@
-// Stand-in for the Unity host (UnityEngine can't run here): Time, Input, PlayerPrefs, Application and
-// Engine, the host side that the example and tests drive: the scene list, Instantiate's copy, the
-// frame step with messages by name, coroutines, plain box physics and animations.
+// Stand-in for the Unity host (UnityEngine can't run here): Time, Input, PlayerPrefs, Application, and
+// Engine, the host side that the example and tests drive: scene, copies, frame step, box physics.
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -10,7 +9,7 @@ namespace UnityEngine {
 		public static float time, deltaTime, timeScale = 1;
 	}
 
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum TouchPhase { Began }
 	public struct Touch {
 		public TouchPhase phase;
 		public int fingerId;
@@ -24,14 +23,14 @@ namespace UnityEngine {
 
 	public static class PlayerPrefs {
 		static Dictionary<string, int> ints = new Dictionary<string, int>();
-		public static int GetInt(string key, int defaultValue) { return ints.TryGetValue(key, out int v) ? v : defaultValue; }
-		public static void SetInt(string key, int value) { ints[key] = value; }
+		public static int GetInt(string key, int defaultValue) => ints.TryGetValue(key, out int v) ? v : defaultValue;
+		public static void SetInt(string key, int value) => ints[key] = value;
 	}
 
 	public static class Application {
 		public static int loadedLevel;
 		// Takes effect at the end of the frame.
-		public static void LoadLevel(int index) { Engine.pending = index; }
+		public static void LoadLevel(int index) => Engine.pending = index;
 	}
 
 	public static class Engine {

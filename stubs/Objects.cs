@@ -7,7 +7,7 @@ using System.Linq;
 namespace UnityEngine {
 	public class Object {
 		public string name;
-		public static Object Instantiate(Object original) { return Engine.Copy((GameObject)original); }
+		public static Object Instantiate(Object original) => Engine.Copy((GameObject)original);
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) {
 			GameObject g = Engine.Copy((GameObject)original);
 			g.transform.position = position;
@@ -15,10 +15,9 @@ namespace UnityEngine {
 			return g;
 		}
 		// Takes effect at the end of the frame.
-		public static void Destroy(Object obj) { Engine.destroyed.Add(obj); }
-		public static T FindObjectOfType<T>() where T : Component {
-			return Engine.objects.Where(g => g.activeInHierarchy).Select(g => g.GetComponent<T>()).FirstOrDefault(c => c != null);
-		}
+		public static void Destroy(Object obj) => Engine.destroyed.Add(obj);
+		public static T FindObjectOfType<T>() where T : Component =>
+			Engine.objects.Where(g => g.activeInHierarchy).Select(g => g.GetComponent<T>()).FirstOrDefault(c => c != null);
 	}
 
 	public class GameObject : Object {
@@ -31,10 +30,10 @@ namespace UnityEngine {
 			AddComponent<Transform>();
 			Engine.objects.Add(this);
 		}
-		public bool activeSelf { get { return active; } }
-		public bool activeInHierarchy { get { return active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
-		public void SetActive(bool value) { active = value; }
-		public T AddComponent<T>() where T : Component, new() { return (T)Attach(new T()); }
+		public bool activeSelf => active;
+		public bool activeInHierarchy => active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
+		public void SetActive(bool value) => active = value;
+		public T AddComponent<T>() where T : Component, new() => (T)Attach(new T());
 		internal Component Attach(Component c) {
 			c.go = this;
 			if(c is Transform) {
@@ -48,30 +47,29 @@ namespace UnityEngine {
 				components.Add(c);
 			return c;
 		}
-		public T GetComponent<T>() where T : Component { return components.OfType<T>().FirstOrDefault(); }
-		public T[] GetComponentsInChildren<T>() where T : Component {
-			return components.OfType<T>().Concat(transform.children.Where(t => t.gameObject.active).SelectMany(t => t.gameObject.GetComponentsInChildren<T>())).ToArray();
-		}
-		public static GameObject Find(string name) { return Engine.objects.FirstOrDefault(g => g.name == name && g.activeInHierarchy); }
-		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
+		public T GetComponent<T>() where T : Component => components.OfType<T>().FirstOrDefault();
+		public T[] GetComponentsInChildren<T>() where T : Component =>
+			components.OfType<T>().Concat(transform.children.Where(t => t.gameObject.active).SelectMany(t => t.gameObject.GetComponentsInChildren<T>())).ToArray();
+		public static GameObject Find(string name) => Engine.objects.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
+		public Rigidbody rigidbody => GetComponent<Rigidbody>();
 	}
 
 	public class Component : Object {
 		internal GameObject go;
-		public GameObject gameObject { get { return go; } }
-		public Transform transform { get { return go.transform; } }
-		public string tag { get { return go.tag; } }
-		public T GetComponent<T>() where T : Component { return go.GetComponent<T>(); }
-		public T[] GetComponentsInChildren<T>() where T : Component { return go.GetComponentsInChildren<T>(); }
-		public Rigidbody rigidbody { get { return go.GetComponent<Rigidbody>(); } }
-		public Collider collider { get { return go.GetComponent<Collider>(); } }
-		public AudioSource audio { get { return go.GetComponent<AudioSource>(); } }
-		public Animation animation { get { return go.GetComponent<Animation>(); } }
+		public GameObject gameObject => go;
+		public Transform transform => go.transform;
+		public string tag => go.tag;
+		public T GetComponent<T>() where T : Component => go.GetComponent<T>();
+		public T[] GetComponentsInChildren<T>() where T : Component => go.GetComponentsInChildren<T>();
+		public Rigidbody rigidbody => GetComponent<Rigidbody>();
+		public Collider collider => GetComponent<Collider>();
+		public AudioSource audio => GetComponent<AudioSource>();
+		public Animation animation => GetComponent<Animation>();
 	}
 
 	public class WaitForSeconds {
 		public float seconds;
-		public WaitForSeconds(float seconds) { this.seconds = seconds; }
+		public WaitForSeconds(float seconds) => this.seconds = seconds;
 	}
 
 	public class MonoBehaviour : Component {
@@ -84,9 +82,9 @@ namespace UnityEngine {
 			public double until;
 		}
 		// A coroutine runs at once up to its first yield.
-		public void StartCoroutine(IEnumerator e) { Run(e, null); }
-		public void StartCoroutine(string methodName) { Run((IEnumerator)Engine.Method(this, methodName).Invoke(this, null), methodName); }
-		public void StopCoroutine(string methodName) { routines.RemoveAll(r => r.name == methodName); }
+		public void StartCoroutine(IEnumerator e) => Run(e, null);
+		public void StartCoroutine(string methodName) => Run((IEnumerator)Engine.Method(this, methodName).Invoke(this, null), methodName);
+		public void StopCoroutine(string methodName) => routines.RemoveAll(r => r.name == methodName);
 		void Run(IEnumerator e, string name) {
 			Routine r = new Routine { name = name, e = e };
 			if(e.MoveNext()) {
@@ -118,7 +116,7 @@ namespace UnityEngine {
 		internal List<Transform> children = new List<Transform>();
 		// Setting the parent keeps the world position and rotation. The parent's scale is not applied.
 		public Transform parent {
-			get { return p; }
+			get => p;
 			set {
 				Vector3 pos = position;
 				Quaternion rot = rotation;
@@ -132,15 +130,15 @@ namespace UnityEngine {
 			}
 		}
 		public Vector3 position {
-			get { return p == null ? localPosition : p.position + p.rotation * localPosition; }
-			set { localPosition = p == null ? value : Quaternion.Inverse(p.rotation) * (value - p.position); }
+			get => p == null ? localPosition : p.position + p.rotation * localPosition;
+			set => localPosition = p == null ? value : Quaternion.Inverse(p.rotation) * (value - p.position);
 		}
 		public Quaternion rotation {
-			get { return p == null ? localRotation : p.rotation * localRotation; }
-			set { localRotation = p == null ? value : Quaternion.Inverse(p.rotation) * value; }
+			get => p == null ? localRotation : p.rotation * localRotation;
+			set => localRotation = p == null ? value : Quaternion.Inverse(p.rotation) * value;
 		}
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } }
-		public Vector3 forward { get { return rotation * Vector3.forward; } }
+		public Vector3 eulerAngles => rotation.eulerAngles;
+		public Vector3 forward => rotation * Vector3.forward;
 	}
 
 	public class RectTransform : Transform {
@@ -155,15 +153,15 @@ namespace UnityEngine {
 		public float mass = 1;
 		public bool isKinematic;
 		public RigidbodyConstraints constraints;
-		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
+		public Vector3 position { get => transform.position; set => transform.position = value; }
 		// The velocity becomes the move over the step, as for a kinematic move.
 		public void MovePosition(Vector3 to) {
 			if(Time.deltaTime > 0)
 				velocity = (to - position) / Time.deltaTime;
 			position = to;
 		}
-		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) { velocity += Change(force, mode); }
-		public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { angularVelocity += Change(torque, mode); }
+		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) => velocity += Change(force, mode);
+		public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) => angularVelocity += Change(torque, mode);
 		Vector3 Change(Vector3 f, ForceMode mode) {
 			return mode == ForceMode.VelocityChange ? f : mode == ForceMode.Impulse ? f / mass : f / mass * Engine.dt;
 		}
@@ -171,11 +169,11 @@ namespace UnityEngine {
 
 	public class Collider : Component {
 		public bool enabled = true, isTrigger;
-		internal virtual Vector3 Size { get { return new Vector3(1, 1, 1); } }
+		internal virtual Vector3 Size => new Vector3(1, 1, 1);
 	}
 	public class BoxCollider : Collider {
 		public Vector3 size = new Vector3(1, 1, 1);
-		internal override Vector3 Size { get { return size; } }
+		internal override Vector3 Size => size;
 	}
 	public class Collision {
 		public GameObject gameObject;
@@ -192,29 +190,29 @@ namespace UnityEngine {
 		public float pitch = 1;
 		public bool isPlaying;
 		public List<AudioClip> oneShots { get; } = new List<AudioClip>();
-		public void Play() { isPlaying = true; }
-		public void Pause() { isPlaying = false; }
-		public void Stop() { isPlaying = false; }
-		public void PlayOneShot(AudioClip clip) { oneShots.Add(clip); }
+		public void Play() => isPlaying = true;
+		public void Pause() => isPlaying = false;
+		public void Stop() => isPlaying = false;
+		public void PlayOneShot(AudioClip clip) => oneShots.Add(clip);
 	}
 
 	public class ParticleSystem : Component {
 		public bool isPlaying;
-		public void Play() { isPlaying = true; }
-		public void Stop() { isPlaying = false; }
+		public void Play() => isPlaying = true;
+		public void Stop() => isPlaying = false;
 	}
 
 	public class AnimationState {
 		public string name;
 		public float time, speed = 1, length;
 		internal bool playing;
-		internal AnimationState Copy() { return (AnimationState)MemberwiseClone(); }
+		internal AnimationState Copy() => (AnimationState)MemberwiseClone();
 	}
 	// States advance with scaled time; reaching its length stops and rewinds a state.
 	public class Animation : Component {
 		public List<AnimationState> states = new List<AnimationState>();
 		public string lastPlayed;
-		public AnimationState this[string name] { get { return states.Find(s => s.name == name); } }
+		public AnimationState this[string name] => states.Find(s => s.name == name);
 		public void Add(string name, float length) { states.Add(new AnimationState { name = name, length = length }); }
 		public void Play(string name) {
 			this[name].playing = true;
@@ -224,7 +222,7 @@ namespace UnityEngine {
 			this[name].playing = false;
 			this[name].time = 0;
 		}
-		public bool IsPlaying(string name) { return this[name].playing; }
+		public bool IsPlaying(string name) => this[name].playing;
 		internal void Advance(float dt) {
 			foreach(AnimationState s in states)
 				if(s.playing && (s.time += dt * s.speed) >= s.length)

@@ -9,16 +9,14 @@ namespace UnityEngine.UI {
 }
 
 namespace UnityEngine.EventSystems {
-	public class PointerEventData {
-		public int pointerId;
-	}
+	public class PointerEventData { }
 	public interface IPointerDownHandler { void OnPointerDown(PointerEventData eventData); }
 	public interface IPointerUpHandler { void OnPointerUp(PointerEventData eventData); }
 	public interface IPointerExitHandler { void OnPointerExit(PointerEventData eventData); }
 
 	public class EventSystem : MonoBehaviour {
 		public HashSet<int> pointersOnUI = new HashSet<int>();
-		public static EventSystem current { get { return FindObjectOfType<EventSystem>(); } }
-		public bool IsPointerOverGameObject(int pointerId) { return pointersOnUI.Contains(pointerId); }
+		public static EventSystem current => FindObjectOfType<EventSystem>();
+		public bool IsPointerOverGameObject(int pointerId) => pointersOnUI.Contains(pointerId);
 	}
 }
