@@ -225,7 +225,7 @@ namespace UnityEngine {
 		public bool IsPlaying(string name) => this[name].playing;
 		internal void Advance(float dt) {
 			foreach(AnimationState s in states)
-				if(s.playing && (s.time += dt * s.speed) >= s.length)
+				if(s.playing && (s.time += dt * s.speed) >= s.length - 1e-4f)
 					Stop(s.name);
 		}
 	}
