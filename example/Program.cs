@@ -185,9 +185,10 @@ public static class Program {
 
 	static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
 
-	static void AddTouch(int finger, float x, float y) {
-		Input.touches = Input.touches.Append(new Touch { phase = TouchPhase.Began, fingerId = finger, position = new Vector2(x, y) }).ToArray();
-		Input.mousePosition = new Vector3(x, y, 0);
+	// A touch that begins at p; the pointer position follows it.
+	static void AddTouch(int finger, Vector3 p) {
+		Input.touches = Input.touches.Append(new Touch { phase = TouchPhase.Began, fingerId = finger, position = new Vector2(p.x, p.y) }).ToArray();
+		Input.mousePosition = p;
 	}
 
 	// A press on a ControlButton is a touch that begins on the UI; release and leave lift it.
@@ -197,7 +198,7 @@ public static class Program {
 		PointerEventData e = new PointerEventData();
 		if(verb == "press") {
 			EventSystem.current.pointersOnUI.Add(id);
-			AddTouch(id, 0, 0);
+			AddTouch(id, Input.mousePosition);
 			b.OnPointerDown(e);
 		}
 		else {
@@ -218,7 +219,7 @@ public static class Program {
 			case "seed": Random.seed = int.Parse(a[1]); break;
 			case "tilt": Input.acceleration = new Vector3(F(a[1]), 0, 0); break;
 			case "press": case "release": case "leave": Pointer(a[0], a[1]); break;
-			case "tap": AddTouch(0, F(a[1]), F(a[2])); break;
+			case "tap": AddTouch(0, new Vector3(F(a[1]), F(a[2]), 0)); break;
 			case "frames":
 				for(int i = int.Parse(a[1]); i > 0; i--)
 					Engine.Step();
