@@ -1,6 +1,5 @@
-// The start: does Unity's part and no more. It registers level 1, the game scene built in code
-// (level 0, the menu, is not part of this code and loads empty), reads typed commands from standard
-// input, one a line, and prints the state after each.
+// The start: does Unity's part and no more (see README.md). It reads a typed command a line and
+// prints the state after each.
 using System;
 using System.Globalization;
 using System.Linq;
@@ -185,10 +184,11 @@ public static class Program {
 
 	static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
 
-	// A touch that begins at p; the pointer position follows it.
+	// A touch that begins at p; the pointer position follows it unless a button is held.
 	static void AddTouch(int finger, Vector3 p) {
 		Input.touches = Input.touches.Append(new Touch { phase = TouchPhase.Began, fingerId = finger, position = new Vector2(p.x, p.y) }).ToArray();
-		Input.mousePosition = p;
+		if((EventSystem.current?.pointersOnUI.Count ?? 0) == 0)
+			Input.mousePosition = p;
 	}
 
 	// A press on a ControlButton is a touch that begins on the UI; release and leave lift it.

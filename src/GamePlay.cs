@@ -78,7 +78,8 @@ public class GamePlay : MonoBehaviour {
 		soundManager = FindObjectOfType<SoundManager>();
 		startTime = Time.time;
 		StartCoroutine("GenerateTrafficObjects");
-		// Init only runs once per process; the unit ID and handlers are set on every scene load.
+		// Init only runs once per process; the unit ID and handlers are set on every scene load,
+		// and OnDestroy takes the handlers off again.
 		if(!SA_Singleton<AndroidAdMobController>.Instance.IsInited) {		
 			SA_Singleton<AndroidAdMobController>.instance.Init(string.Empty, MY_INTERSTITIAL_ID);
 		}		
@@ -90,6 +91,10 @@ public class GamePlay : MonoBehaviour {
 		if(Random.Range(0, 2) == 1) {
 			SA_Singleton<AndroidAdMobController>.Instance.LoadInterstitialAd();
 		}
+	}
+	void OnDestroy() {
+		SA_Singleton<AndroidAdMobController>.instance.OnInterstitialLoaded -= OnInterstisialsLoaded;
+		SA_Singleton<AndroidAdMobController>.instance.OnInterstitialOpened -= OnInterstisialsOpen;
 	}
 	void OnInterstisialsLoaded() {
 		isInterstitialReady = true;

@@ -25,10 +25,9 @@ public class HUDFPS : MonoBehaviour {
 		timeleft = updateInterval;  
 	}
 	void Update () {
-		timeleft -= Time.deltaTime;
-		// Each frame adds its instantaneous FPS scaled by timeScale, so a paused game reads 0. A
-		// zero deltaTime would add infinity.
-		accum += Time.timeScale/Time.deltaTime;
+		timeleft -= Time.unscaledDeltaTime;
+		// Each frame adds its instantaneous FPS scaled by timeScale, so a paused game reads 0.
+		accum += Time.timeScale/Time.unscaledDeltaTime;
 		++frames;
 		
 		// Interval ended - update GUI text and start new interval

@@ -53,10 +53,9 @@ public class PlayerController : BaseController {
 			CheckGUIButtons(true);
 		}
 		foreach(var touch in Input.touches) {
-			// Touches over UI do not aim. The aim point uses Input.mousePosition, not
-			// touch.position.
+			// Touches over UI do not aim; a touch aims at its own position.
 			if(touch.phase == TouchPhase.Began && !EventSystem.current.IsPointerOverGameObject(touch.fingerId)) { 
-				Vector3 dir = getCannonDirection(Input.mousePosition);
+				Vector3 dir = getCannonDirection(touch.position);
 				// Aim changes are only accepted within 60 degrees of the hull's forward direction.
 				if(Vector3.Angle(transform.forward, dir) <= 60.0f) 
 					cannonDirection = dir;
@@ -126,7 +125,7 @@ public class PlayerController : BaseController {
 			// Within 0.5 degrees the cannon stops slerping, which avoids endless tiny corrections.
 			if(Quaternion.Angle(cannon.rotation, quatDir) > 0.5f) {
 				cannon.rotation = Quaternion.Slerp(cannon.rotation, quatDir,
-				                                            rotationSpeed * Time.deltaTime);
+				                                            cannonRotationSpeed * Time.deltaTime);
 			}
 		}
 	}

@@ -1,12 +1,12 @@
 // Stand-in for the Unity host (UnityEngine can't run here): Time, Input, PlayerPrefs, Application, and
-// Engine, the host side that the example and tests drive: scene, copies, frame step, box physics.
+// Engine, the host side: scene, copies, frame step, box physics.
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine {
 	public static class Time {
-		public static float time, deltaTime, timeScale = 1;
+		public static float time, deltaTime, unscaledDeltaTime = Engine.dt, timeScale = 1;
 	}
 
 	public enum TouchPhase { Began }
@@ -53,6 +53,7 @@ namespace UnityEngine {
 		}
 
 		public static void Load(int level) {
+			Message("OnDestroy");
 			objects.Clear();
 			touching.Clear();
 			Application.loadedLevel = level;

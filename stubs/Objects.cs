@@ -1,5 +1,5 @@
 // Stand-in for Unity's object model (UnityEngine can't run here): Object, GameObject, Component,
-// Transform and the engine components the game's scripts use. The scene and frame step are in Engine.cs.
+// Transform and the engine components the game's scripts use.
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -238,12 +238,7 @@ namespace UnityEngine {
 	public class Camera : Component {
 		public float fieldOfView = 60;
 		const float width = 800, height = 480;
-		public static Camera main {
-			get {
-				GameObject g = Engine.objects.FirstOrDefault(o => o.tag == "MainCamera" && o.activeInHierarchy);
-				return g == null ? null : g.GetComponent<Camera>();
-			}
-		}
+		public static Camera main => Engine.objects.FirstOrDefault(o => o.tag == "MainCamera" && o.activeInHierarchy)?.GetComponent<Camera>();
 		public Ray ScreenPointToRay(Vector3 p) {
 			float t = Mathf.Tan(fieldOfView * Mathf.Deg2Rad / 2);
 			Vector3 d = new Vector3((2 * p.x / width - 1) * t * width / height, (2 * p.y / height - 1) * t, 1);

@@ -116,7 +116,7 @@ public class JobTests {
 		}
 	}
 
-	// Taps outside the 60 degree arc or on a button don't aim; fire again before the bar ends does nothing.
+	// Taps outside 60 degrees or on a button don't aim, one beside a held button does; fire before the bar ends does nothing.
 	[Fact]
 	public void AimAndFire() {
 		Start(0, 1);
@@ -126,8 +126,8 @@ public class JobTests {
 		Do("tap 0 0", "press FastButton", "frames 60", "click fire", "click fire");
 		Assert.Equal(aim.ToString() + " True True shoot 1", tank.cannon.forward + " " + tank.shootFX.isPlaying + " " + gp.energyBar.IsPlaying("EnergyBar") + " " + sounds + " " + Count("Bullet"));
 		Assert.Equal(0, Vector3.Angle(aim, Engine.objects.Single(g => g.name == "Bullet").rigidbody.velocity), 1);
-		Do("frames 120", "click fire");
-		Assert.Equal(2, Count("Bullet"));
+		Do("frames 120", "click fire", "tap 200 240", "frames 60");
+		Assert.True(Count("Bullet") == 2 && tank.cannon.forward.x < 0);
 	}
 
 	[Fact]
