@@ -251,7 +251,7 @@ public class GamePlay : MonoBehaviour {
 		int count = Random.Range(0, 3) + 1;
 		for(int i = 0; i < count; i++) {
 			Vector3 offset = new Vector3(Random.Range(-0.5f, 0.5f), 0, Random.Range(1.0f, 10.0f)*i);
-			GameObject enemy = Instantiate(zombiePrefabs[Random.Range(0, zombiePrefabs.Length)], position+offset*i, Quaternion.Euler(0, 0, 0)) as GameObject;
+			Instantiate(zombiePrefabs[Random.Range(0, zombiePrefabs.Length)], position+offset*i, Quaternion.Euler(0, 0, 0));
 		}
 	}
 		

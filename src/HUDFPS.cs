@@ -34,8 +34,7 @@ public class HUDFPS : MonoBehaviour {
 		if(timeleft <= 0.0d) {
 			// display two fractional digits (f2 format)
 			float fps = accum/frames;
-			string _format = string.Format ("{0:F2} FPS",fps);
-			text.text = _format;
+			text.text = string.Format ("{0:F2} FPS",fps);
 			// Leftover overshoot is dropped, so each interval restarts at exactly updateInterval.
 			timeleft = updateInterval;
 			accum = 0.0F;

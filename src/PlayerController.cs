@@ -173,7 +173,7 @@ public class PlayerController : BaseController {
 				p.Stop();
 			if(PlayerPrefs.GetInt("sound", 1) == 1)
 				audio.Play();
-			GameObject explosion = Instantiate(explosionPrefab, transform.position, Quaternion.identity) as GameObject; 
+			Instantiate(explosionPrefab, transform.position, Quaternion.identity);
 			gameplay.lifeBar.offsetMax = new Vector2(-240, gameplay.lifeBar.offsetMax.y);
 			gameplay.OnGameOver();
 		}
