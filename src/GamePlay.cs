@@ -215,7 +215,7 @@ public class GamePlay : MonoBehaviour {
 	/// </summary>
 	void AddObstacle(Vector3 position, int type) {
 		GameObject obst = Instantiate(obstaclePrefabs[type], position, Quaternion.identity) as GameObject;
-		bool r = Random.Range(0, 2) == 1 ? true : false;
+		bool r = Random.Range(0, 2) == 1;
 		
 		switch(type) {
 		case 0:
@@ -251,7 +251,7 @@ public class GamePlay : MonoBehaviour {
 		int count = Random.Range(0, 3) + 1;
 		for(int i = 0; i < count; i++) {
 			Vector3 offset = new Vector3(Random.Range(-0.5f, 0.5f), 0, Random.Range(1.0f, 10.0f)*i);
-			Instantiate(zombiePrefabs[Random.Range(0, zombiePrefabs.Length)], position+offset*i, Quaternion.Euler(0, 0, 0));
+			Instantiate(zombiePrefabs[Random.Range(0, zombiePrefabs.Length)], position+offset*i, Quaternion.identity);
 		}
 	}
 		
@@ -282,7 +282,7 @@ public class GamePlay : MonoBehaviour {
 		scoreResult.text = "Killed: " + score.ToString();
 		float time = Time.time - startTime;
 		// Seconds are not zero-padded: 65 seconds shows as "1:5".
-		timeResult.text = "Time: " + Mathf.FloorToInt(time / 60)+":"+Mathf.FloorToInt(time % 60) +"";
+		timeResult.text = "Time: " + Mathf.FloorToInt(time / 60)+":"+Mathf.FloorToInt(time % 60);
 		// Best kills and best whole-second survival time are each saved only when beaten.
 		if(PlayerPrefs.GetInt("kills", 0) < score)
 			PlayerPrefs.SetInt("kills", score);

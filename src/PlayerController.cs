@@ -97,7 +97,7 @@ public class PlayerController : BaseController {
 			                                           Time.deltaTime * rotationSpeed);
 		}
 		else {
-			transform.rotation = Quaternion.Lerp(transform.rotation, Quaternion.Euler(0, 0, 0),
+			transform.rotation = Quaternion.Lerp(transform.rotation, Quaternion.identity,
 			                                           Time.deltaTime * rotationSpeed);
 		}		
 	}
@@ -158,7 +158,7 @@ public class PlayerController : BaseController {
 		if(health > 0) {
 			// Damage drives the bar's right offset: full health gives offset 100, and health 50 of
 			// 100 gives -62.5.
-			float val = -100 + 325 * (1 - (float)health / maxHealth);
+			float val = -100 + 325 * (1 - health / maxHealth);
 			gameplay.lifeBar.offsetMax = new Vector2(-val, gameplay.lifeBar.offsetMax.y);
 			Camera.main.animation.Play("CameraShake");
 		}
