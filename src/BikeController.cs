@@ -61,7 +61,7 @@ public class BikeController : BaseController {
 			                                           Time.deltaTime * rotationSpeed);
 		}
 		else {
-			transform.rotation = Quaternion.Lerp(transform.rotation, Quaternion.Euler(0, 0, 0),
+			transform.rotation = Quaternion.Lerp(transform.rotation, Quaternion.identity,
 			                                           Time.deltaTime * rotationSpeed);
 		}		
 	}
