@@ -166,24 +166,24 @@ public class GamePlay : MonoBehaviour {
  		if(0 <= r && r < 7) {
 			int l = Random.Range(0, lanes.Length);
 			AddObstacle(new Vector3(lanes[l].transform.position.x, 0, zPos), Random.Range(0, obstaclePrefabs.Length));
-			int sl = 0;
+			int zombieLane = 0;
   			// The zombie lane is always a different lane from the obstacle for lanes 0 to 2. For
-  			// any other lane sl stays 0.
+  			// any other lane zombieLane stays 0.
   			if(l == 0)
-  				sl = Random.Range(0, 2) == 1 ? 1 : 2;
+  				zombieLane = Random.Range(0, 2) == 1 ? 1 : 2;
   			else if(l == 1)
-  				sl = Random.Range(0, 2) == 1 ? 0 : 2;
+  				zombieLane = Random.Range(0, 2) == 1 ? 0 : 2;
   			else if(l == 2)
-  				sl = Random.Range(0, 2) == 1 ? 0 : 1;
-			AddZombies(new Vector3(lanes[sl].transform.position.x , 0.15f, zPos)); 
+  				zombieLane = Random.Range(0, 2) == 1 ? 0 : 1;
+			AddZombies(new Vector3(lanes[zombieLane].transform.position.x , 0.15f, zPos)); 
 		}
 		else if(r >= 7) {
-			int lastCar = -1;
+			int zombieLane = -1;
 			int stopsC = lanes.Length - 1;
 			for(int i = 0; i < lanes.Length; i++) {
 				int t = Random.Range(0, 2);
 				// Once a lane holds zombies, every later lane in the row gets an obstacle.
-				if(lastCar >= 0)
+				if(zombieLane >= 0)
 					t = 0;
 				if(t == 0) {
 					int type = 0;
@@ -202,7 +202,7 @@ public class GamePlay : MonoBehaviour {
 				}
 				else {
 					AddZombies(new Vector3(lanes[i].transform.position.x , 0.15f, zPos)); 
-					lastCar = i;
+					zombieLane = i;
 				}
 			}
 			
